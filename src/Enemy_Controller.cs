@@ -39,15 +39,13 @@ public class Enemy_Controller : MonoBehaviour
     {
         if (gm.Pause)
         {
-            // While paused the velocity is left unchanged, so the enemy stops only if something
-            // else zeroes it.
             Move_Speed = 0;
         }
         else
         {
             Move_Speed = 2.5f;
-            rb.velocity = new Vector2(-Move_Speed, rb.velocity.y);
         }
+        rb.velocity = new Vector2(-Move_Speed, rb.velocity.y);
     }
 
     private void OnTriggerEnter2D(Collider2D other)

@@ -121,9 +121,7 @@ public class PlayerController : MonoBehaviour
     {
         for (int i = 0; i < HealthImage.Length; i++)
         {
-            // This uses <=, so with Health 3 four icons, from index 0 to 3, are shown when there
-            // are enough of them.
-            if (i <= Health)
+            if (i < Health)
             {
                 HealthImage[i].SetActive(true);
             }
