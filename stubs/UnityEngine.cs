@@ -106,7 +106,7 @@ namespace UnityEngine
 
         static List<MonoBehaviour> Behaviours()
         {
-            return Active().SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
+            return Object.FindObjectsOfType<MonoBehaviour>().ToList();
         }
 
         static void Call(MonoBehaviour b, string message, object arg = null)
@@ -550,7 +550,7 @@ namespace UnityEngine
 
         static List<Collider2D> Colliders()
         {
-            return Engine.Active().SelectMany(o => o.components).OfType<Collider2D>().Where(c => c.enabled).ToList();
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
@@ -598,7 +598,7 @@ namespace UnityEngine
         {
             float dt = Time.deltaTime;
             List<Collider2D> colliders = Colliders();
-            foreach (var body in Engine.Active().SelectMany(o => o.components).OfType<Rigidbody2D>().ToList())
+            foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 bool dynamic = body.bodyType == RigidbodyType2D.Dynamic;
                 if (dynamic)
