@@ -43,8 +43,8 @@ public class Admob_Runner : MonoBehaviour
         AdRequest adRequest = new AdRequest.Builder().Build();
         videoView.LoadAd(adRequest, _videoId);
 
-        // RewardBasedVideoAd.Instance is shared, so the handler is added once at startup, and the
-        // video is not reloaded after it is shown.
+        // RewardBasedVideoAd.Instance is shared, so the handler is added once at startup. The
+        // video is loaded again each time it is shown.
         videoView.OnAdRewarded += VideoHandelReward;
     }
     void InterstitialHandelClosed(object sender, System.EventArgs args)
@@ -75,6 +75,8 @@ public class Admob_Runner : MonoBehaviour
         if (videoView.IsLoaded())
         {
             videoView.Show();
+            AdRequest adRequest = new AdRequest.Builder().Build();
+            videoView.LoadAd(adRequest, _videoId);
         }
     }
 

@@ -190,8 +190,6 @@ public class PlayerController : MonoBehaviour
                 // A trigger enemy stays for 5 seconds so its "TripClose" animation can play out.
                 Destroy(other.gameObject, 5);
 
-                // A trigger hit checks for <= 0, but a collision hit checks for == 0, so a
-                // collision that takes Health below zero does not end the game.
                 if (Health <= 0)
                 {
                     GameOver();
@@ -209,7 +207,7 @@ public class PlayerController : MonoBehaviour
                 cam.Play("Damage");
                 HitSound.Play();
                 Health -= 1;
-                if (Health == 0)
+                if (Health <= 0)
                 {
                     GameOver();
                 }

@@ -307,6 +307,7 @@ public class GameTests
         Assert.Contains("Rewarded video ad shown: video-test", ads);
         Assert.Contains("shown: GameOverMenu;", Program.Screen());
         Assert.EndsWith("hearts 0", Program.Screen());
+        Assert.Contains("Rewarded video ad shown: video-test", Output(() => Do("Video")));
     }
 
     [Fact]
