@@ -57,7 +57,7 @@ public class Enemy_Controller : MonoBehaviour
             // from bullets.
             if(Health == 0)
             {
-                GameObject _muzzleEffect = (GameObject)Instantiate(MuzzleFlash, transform.position, Quaternion.identity);
+                GameObject _muzzleEffect = Instantiate(MuzzleFlash, transform.position, Quaternion.identity);
                 // The sprite and collider are hidden at once so the enemy cannot hit or be hit
                 // again during the 0.4 second delay before it is destroyed.
                 GetComponent<SpriteRenderer>().enabled = false;

@@ -77,7 +77,7 @@ public class GameManager : MonoBehaviour
         {
             // Distance is measured from the start point in world units and scaled by 0.1, so 150
             // units shows as 15.0 m.
-            var _i = Vector2.Distance(StartPosition, (Vector2)Player.transform.position);
+            var _i = Vector2.Distance(StartPosition, Player.transform.position);
             GlobalData.Distance[GlobalData.currentPlayer] = _i * 0.1f;
             // The best distance is updated every frame during the run, but it is written to
             // PlayerPrefs only on Restart or MainMenu.
@@ -175,7 +175,7 @@ public class GameManager : MonoBehaviour
         {
             // A platform appears 15 units ahead of the player at a random height between -1.5 and
             // 0, then again after 4 to 7 seconds, because the integer overload excludes 8.
-            GameObject _newPlat = (GameObject)Instantiate(NewPlatform, new Vector2(Player.transform.position.x + 15, Random.Range(-1.5f, 0)), Quaternion.identity);
+            Instantiate(NewPlatform, new Vector2(Player.transform.position.x + 15, Random.Range(-1.5f, 0)), Quaternion.identity);
             TimePlatform = Random.Range(4, 8);
         }
     }
@@ -208,13 +208,13 @@ public class GameManager : MonoBehaviour
                     {
                         // GroundPoint is cast from the fixed GroundCheck, and it returns zero when
                         // that ray hits nothing or hits something not tagged Ground.
-                        GameObject _newChest = (GameObject)Instantiate(Chest, new Vector2(GroundPoint().x, GroundPoint().y + 0.6f), Quaternion.identity);
-                        TimeGlobalCoin = Random.Range(0.5f, 2.5f); ;
+                        Instantiate(Chest, new Vector2(GroundPoint().x, GroundPoint().y + 0.6f), Quaternion.identity);
+                        TimeGlobalCoin = Random.Range(0.5f, 2.5f);
                         GlobalCoin = 0;
                     }
                     else
                     {
-                        GameObject _newCoin = (GameObject)Instantiate(Coin, new Vector2(GroundPoint().x, GroundPoint().y + 1), Quaternion.identity);
+                        GameObject _newCoin = Instantiate(Coin, new Vector2(GroundPoint().x, GroundPoint().y + 1), Quaternion.identity);
                         _newCoin.name = "Coin";
 
                         TimeCoin = 0.1f;
@@ -248,23 +248,23 @@ public class GameManager : MonoBehaviour
             switch (Random.Range(0, Enemy.Length))
             {
                 case 0:
-                    GameObject _newGround = Instantiate(Enemy[0], new Vector2(Player.transform.position.x + 15, -3), Quaternion.identity);
+                    Instantiate(Enemy[0], new Vector2(Player.transform.position.x + 15, -3), Quaternion.identity);
                     break;
                 case 1:
-                    GameObject _flying_eye = Instantiate(Enemy[1], new Vector2(Player.transform.position.x + 15, -3), Quaternion.identity);
+                    Instantiate(Enemy[1], new Vector2(Player.transform.position.x + 15, -3), Quaternion.identity);
                     break;
                 case 2:
                     // The integer overload gives a height of -2, -1, 0, 1 or 2.
-                    GameObject _crow = Instantiate(Enemy[2], new Vector2(Player.transform.position.x + 15, Random.Range(-2, 3)), Quaternion.identity);
+                    Instantiate(Enemy[2], new Vector2(Player.transform.position.x + 15, Random.Range(-2, 3)), Quaternion.identity);
                     break;
                 case 3:
-                    GameObject _Hellbat = Instantiate(Enemy[3], new Vector2(Player.transform.position.x + 15, Random.Range(-2, 3)), Quaternion.identity);
+                    Instantiate(Enemy[3], new Vector2(Player.transform.position.x + 15, Random.Range(-2, 3)), Quaternion.identity);
                     break;
                 case 4:
-                    GameObject _aa = Instantiate(Enemy[4], new Vector2(Player.transform.position.x + 15, -3.7f), Quaternion.identity);
+                    Instantiate(Enemy[4], new Vector2(Player.transform.position.x + 15, -3.7f), Quaternion.identity);
                     break;
                 case 5:
-                    GameObject _bb = Instantiate(Enemy[5], new Vector2(Player.transform.position.x + 15, -3.45f), Quaternion.identity);
+                    Instantiate(Enemy[5], new Vector2(Player.transform.position.x + 15, -3.45f), Quaternion.identity);
                     break;
             }
             // A new enemy spawns every 0.6 to 1.2 seconds while the game is not paused.

@@ -44,7 +44,7 @@ public class Generator : MonoBehaviour {
   	
   	if(name == "ground"){
 		if(dist < 15f && active){
-	  		GameObject a = Instantiate(newGround, new Vector2(transform.position.x + _widthSprite, transform.position.y), Quaternion.identity) as GameObject; 
+	  		GameObject a = Instantiate(newGround, new Vector2(transform.position.x + _widthSprite, transform.position.y), Quaternion.identity); 
 	  		// Naming the clone "ground" sends it down this branch, so each segment spawns the
 	  		// next.
 	  		a.name = "ground";

@@ -105,9 +105,9 @@ public class PlayerController : MonoBehaviour
         }
 
         LightEffect.Play("Light");
-        GameObject _muzzle = (GameObject)Instantiate(MuzzleFlash, _posAttack.position, Quaternion.identity);
+        GameObject _muzzle = Instantiate(MuzzleFlash, _posAttack.position, Quaternion.identity);
         _muzzle.transform.SetParent(transform);
-        activeBullet = (GameObject)Instantiate(_bullet, _posAttack.position, Quaternion.identity);
+        activeBullet = Instantiate(_bullet, _posAttack.position, Quaternion.identity);
         // Only one bullet can exist at a time. Once it is destroyed after 0.7 seconds,
         // activeBullet becomes null and the player can fire again.
         activeBullet.GetComponent<Rigidbody2D>().velocity = new Vector2(25, activeBullet.GetComponent<Rigidbody2D>().velocity.y);
