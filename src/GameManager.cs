@@ -148,7 +148,7 @@ public class GameManager : MonoBehaviour
 
     private Vector2 GroundPoint()
     {
-        RaycastHit2D hitInfo = Physics2D.Raycast(GroundCheck.position, new Vector2(0, -1 * 1));
+        RaycastHit2D hitInfo = Physics2D.Raycast(GroundCheck.position, Vector2.down);
         if (hitInfo.collider == null)
         {
             return Vector2.zero;

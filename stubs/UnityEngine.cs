@@ -388,6 +388,11 @@ namespace UnityEngine
             get { return new Vector2(); }
         }
 
+        public static Vector2 down
+        {
+            get { return new Vector2(0, -1); }
+        }
+
         public static float Distance(Vector2 a, Vector2 b)
         {
             return (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
