@@ -77,13 +77,13 @@ public class GameManager : MonoBehaviour
         {
             // Distance is measured from the start point in world units and scaled by 0.1, so 150
             // units shows as 15.0 m.
-            var _i = Vector2.Distance(StartPosition, Player.transform.position);
-            GlobalData.Distance[GlobalData.currentPlayer] = _i * 0.1f;
+            var _distance = Vector2.Distance(StartPosition, Player.transform.position);
+            GlobalData.Distance[GlobalData.currentPlayer] = _distance * 0.1f;
             // The best distance is updated every frame during the run, but it is written to
             // PlayerPrefs only on Restart or MainMenu.
-            if (_i * 0.1f >= GlobalData.BestDistance[GlobalData.currentPlayer])
+            if (_distance * 0.1f >= GlobalData.BestDistance[GlobalData.currentPlayer])
             {
-                GlobalData.BestDistance[GlobalData.currentPlayer] = _i * 0.1f;
+                GlobalData.BestDistance[GlobalData.currentPlayer] = _distance * 0.1f;
             }
         }
 
